@@ -194,12 +194,11 @@ namespace WPFExcelReport
                             orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFKRS"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABAUFM["ABPAUFLFD"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFPOS"].ToString();
-                            dsResult = Connect2Proxy(orlReadCommand);
+                            DataSet dsBatch = Connect2Proxy(orlReadCommand);
                             
-                            dsResult = new DataSet();
-                            if (dsResult.Tables.Count > 0)
+                            if (dsBatch.Tables.Count > 0)
                             {
-                                foreach (DataRow dwBatch in dsResult.Tables[0].Rows)
+                                foreach (DataRow dwBatch in dsBatch.Tables[0].Rows)
                                 {
                                     strWeft = "经纱";
                                     strWarp = dwBatch["ABPART"].ToString().Trim() + "-" + dwBatch["ABPFARBE"].ToString().Trim() + "-" + dwBatch["ABPVAR"].ToString().Trim();
@@ -226,11 +225,10 @@ namespace WPFExcelReport
                             orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFKRS"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABAUFM["ABPAUFLFD"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFPOS"].ToString();
-                            dsResult = Connect2Proxy(orlReadCommand);
-                            dsResult = new DataSet();
-                            if (dsResult.Tables.Count > 0)
+                            DataSet dsBatch = Connect2Proxy(orlReadCommand);
+                            if (dsBatch.Tables.Count > 0)
                             {
-                                foreach (DataRow dwBatch in dsResult.Tables[0].Rows)
+                                foreach (DataRow dwBatch in dsBatch.Tables[0].Rows)
                                 {
                                     if (dwBatch["ABPWAKZ"].ToString() == "R")
                                     {
@@ -251,11 +249,10 @@ namespace WPFExcelReport
                                         orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwBatch["ABPAUFKRS"].ToString();
                                         orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwBatch["ABPAUFLFD"].ToString();
                                         orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwBatch["ABPAUFPOS"].ToString();
-                                        dsResult = Connect2Proxy(orlReadCommand);
-                                        dsResult = new DataSet();
-                                        if (dsResult.Tables.Count > 0)
+                                        DataSet dsBatch2 = Connect2Proxy(orlReadCommand);
+                                        if (dsBatch2.Tables.Count > 0)
                                         {
-                                            foreach (DataRow dwBatch2 in dsResult.Tables[0].Rows)
+                                            foreach (DataRow dwBatch2 in dsBatch2.Tables[0].Rows)
                                             {
                                                 strWeft = "经纱";
                                                 strWarp = dwBatch2["ABPART"].ToString().Trim() + "-" + dwBatch2["ABPFARBE"].ToString().Trim() + "-" + dwBatch2["ABPVAR"].ToString().Trim();

@@ -101,6 +101,24 @@ namespace WPFExcelReport.Tests
         }
 
         [Fact]
+        public void GetABAUFM_FindsWeftFromRAndWarpYarnThroughK()
+        {
+            DataSet dsTarget = new DataSet();
+            DataRow dwWeft = Order("000001");
+            DataRow dwWarp = Order("000002");
+
+            dsTarget = m_Data.GetABAUFM(dsTarget, dwWeft);
+            Assert.Equal("纬纱", dwWeft["USAGE"]);
+            Assert.Equal("W1-02-B", dwWeft["FABRIC"]);
+
+            dsTarget = m_Data.GetABAUFM(dsTarget, dwWarp);
+            Assert.Equal("经纱", dwWarp["USAGE"]);
+            Assert.Equal("Y9-03-C", dwWarp["FABRIC"]);
+            DataRow dwABAUFM = Assert.Single(dsTarget.Tables["ABAUFM"].Rows.Cast<DataRow>());
+            Assert.Equal("000002", dwABAUFM["ABAAUFLFD"]);
+        }
+
+        [Fact]
         public void GetCommentsFromTXTIND_JoinsTheDecodedLinesInOrder()
         {
             Assert.Equal("第一行" + Environment.NewLine + "第二行", m_Data.GetCommentsFromTXTIND("ABP", "GP000001001"));
