@@ -197,11 +197,6 @@ namespace WPFExcelReport
         }
 
 
-       
-        private void ProductionYarnSumm_Click(object sender, RoutedEventArgs e)
-        {
-           
-        }
 
     }
 
