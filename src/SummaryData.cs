@@ -154,7 +154,7 @@ namespace WPFExcelReport
   from abaufm a,abpos b where a.abamandant = b.abpmandant
   AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS
   and ABAAPOS>'0001' AND
-  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABPAUFPOS=:ABAAUFPOS";
+  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABAAUFPOS=:ABAAUFPOS";
                 orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwABPOS["ABPAUFKRS"].ToString();
                 orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABPOS["ABPAUFLFD"].ToString();
                 orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwABPOS["ABPAUFPOS"].ToString();
@@ -189,7 +189,7 @@ namespace WPFExcelReport
   from abaufm a,abpos b where a.abamandant = b.abpmandant
   AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS
   and ABAAPOS>'0001' AND
-  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABPAUFPOS=:ABAAUFPOS";
+  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABAAUFPOS=:ABAAUFPOS";
                          
                             orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFKRS"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABAUFM["ABPAUFLFD"].ToString();
@@ -220,7 +220,7 @@ namespace WPFExcelReport
   from abaufm a,abpos b where a.abamandant = b.abpmandant
   AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS
   and ABAAPOS>'0001' AND
-  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABPAUFPOS=:ABAAUFPOS";
+  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABAAUFPOS=:ABAAUFPOS";
                            
                             orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFKRS"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABAUFM["ABPAUFLFD"].ToString();
@@ -244,7 +244,7 @@ namespace WPFExcelReport
   from abaufm a,abpos b where a.abamandant = b.abpmandant
   AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS
   and ABAAPOS>'0001' AND
-  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABPAUFPOS=:ABAAUFPOS";
+  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABAAUFPOS=:ABAAUFPOS";
                        
                                         orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwBatch["ABPAUFKRS"].ToString();
                                         orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwBatch["ABPAUFLFD"].ToString();

@@ -31,14 +31,14 @@ namespace WPFExcelReport.Tests
             Insert("ABFOLGE", "00", "GP", "000002", "001", "L2");
             Insert("TXTIND", "ABP", "GP000001001", "2", "第二行");
             Insert("TXTIND", "ABP", "GP000001001", "1", "第一行");
-            // GP-000001-001 takes weft from R position RA-000010-001; GP-000002-001 takes a
-            // material from K position KA-000020-001, whose own material is yarn YA-000030-001.
-            Insert("ABAUFM", "00", "GP", "000001", "001", "0002", "RA", "000010", "001");
-            Insert("ABPOS", "00", "RA", "000010", "001", "RA", "20260105", "W1", "B", "02", "0", "", "R");
+            // GP-000001-001 takes weft from R position RA-000010-002; GP-000002-001 takes a
+            // material from K position KA-000020-001, whose own material is yarn YA-000030-002.
+            Insert("ABAUFM", "00", "GP", "000001", "001", "0002", "RA", "000010", "002");
+            Insert("ABPOS", "00", "RA", "000010", "002", "RA", "20260105", "W1", "B", "02", "0", "", "R");
             Insert("ABAUFM", "00", "GP", "000002", "001", "0002", "KA", "000020", "001");
             Insert("ABPOS", "00", "KA", "000020", "001", "KA", "20260105", "K1", "A", "01", "0", "", "K");
-            Insert("ABAUFM", "00", "KA", "000020", "001", "0002", "YA", "000030", "001");
-            Insert("ABPOS", "00", "YA", "000030", "001", "YA", "20260105", "Y9", "C", "03", "0", "", "R");
+            Insert("ABAUFM", "00", "KA", "000020", "001", "0002", "YA", "000030", "002");
+            Insert("ABPOS", "00", "YA", "000030", "002", "YA", "20260105", "Y9", "C", "03", "0", "", "R");
         }
 
         private void Insert(string strTable, params string[] values)
