@@ -161,24 +161,24 @@ namespace WPFExcelReport
 
                 
                 dsResult = Connect2Proxy(orlReadCommand);
-                string strWeft ="";
-                string strWarp = "";
+                string strUsage ="";
+                string strFabric = "";
                 ////++++++Java
                 if (dsResult.Tables.Count > 0)
                 {
                     dsResult.Tables[0].TableName = strTable;
                     // Reset per order, so that values from a previous call never leak into this
                     // one.
-                    strWeft = "";
-                    strWarp = "";
+                    strUsage = "";
+                    strFabric = "";
                     foreach (DataRow dwABAUFM in dsResult.Tables["ABAUFM"].Rows)
                     {
                         // ABPWAKZ marks the kind of supplying position. "R" is read as weft yarn,
                         // and its article, colour and variant become the FABRIC key.
                         if (dwABAUFM["ABPWAKZ"].ToString() == "R")
                         {
-                            strWeft = "纬纱";
-                            strWarp = dwABAUFM["ABPART"].ToString().Trim() + "-" + dwABAUFM["ABPFARBE"].ToString().Trim() + "-" + dwABAUFM["ABPVAR"].ToString().Trim();
+                            strUsage = "纬纱";
+                            strFabric = dwABAUFM["ABPART"].ToString().Trim() + "-" + dwABAUFM["ABPFARBE"].ToString().Trim() + "-" + dwABAUFM["ABPVAR"].ToString().Trim();
                         }
                         else if(dwABAUFM["ABPWAKZ"].ToString() == "K")
                         {
@@ -200,15 +200,15 @@ namespace WPFExcelReport
                             {
                                 foreach (DataRow dwBatch in dsBatch.Tables[0].Rows)
                                 {
-                                    strWeft = "经纱";
-                                    strWarp = dwBatch["ABPART"].ToString().Trim() + "-" + dwBatch["ABPFARBE"].ToString().Trim() + "-" + dwBatch["ABPVAR"].ToString().Trim();
+                                    strUsage = "经纱";
+                                    strFabric = dwBatch["ABPART"].ToString().Trim() + "-" + dwBatch["ABPFARBE"].ToString().Trim() + "-" + dwBatch["ABPVAR"].ToString().Trim();
                                 }
 
                             }
                             else
                             {
-                                strWeft = "";
-                                strWarp = "";
+                                strUsage = "";
+                                strFabric = "";
                             }
                         }
                         else if (dwABAUFM["ABPWAKZ"].ToString() == "G")
@@ -232,8 +232,8 @@ namespace WPFExcelReport
                                 {
                                     if (dwBatch["ABPWAKZ"].ToString() == "R")
                                     {
-                                        strWeft = "纬纱";
-                                        strWarp = dwBatch["ABPART"].ToString().Trim() + "-" + dwBatch["ABPFARBE"].ToString().Trim() + "-" + dwBatch["ABPVAR"].ToString().Trim();
+                                        strUsage = "纬纱";
+                                        strFabric = dwBatch["ABPART"].ToString().Trim() + "-" + dwBatch["ABPFARBE"].ToString().Trim() + "-" + dwBatch["ABPVAR"].ToString().Trim();
                                     }
                                     else if (dwBatch["ABPWAKZ"].ToString() == "K")
                                     {
@@ -254,38 +254,38 @@ namespace WPFExcelReport
                                         {
                                             foreach (DataRow dwBatch2 in dsBatch2.Tables[0].Rows)
                                             {
-                                                strWeft = "经纱";
-                                                strWarp = dwBatch2["ABPART"].ToString().Trim() + "-" + dwBatch2["ABPFARBE"].ToString().Trim() + "-" + dwBatch2["ABPVAR"].ToString().Trim();
+                                                strUsage = "经纱";
+                                                strFabric = dwBatch2["ABPART"].ToString().Trim() + "-" + dwBatch2["ABPFARBE"].ToString().Trim() + "-" + dwBatch2["ABPVAR"].ToString().Trim();
                                             }
                                         }
                                         else
                                         {
-                                            strWeft = "";
-                                            strWarp = "";
+                                            strUsage = "";
+                                            strFabric = "";
                                         }
                                     }
                                 }
                             }
                             else
                             {
-                                strWeft = "";
-                                strWarp = "";
+                                strUsage = "";
+                                strFabric = "";
                             }
                         }
                         else
                         {
-                            strWeft = "";
-                            strWarp = "";
+                            strUsage = "";
+                            strFabric = "";
                         }
                         // Each material row gets the values decided in this pass, so rows that
                         // match no branch get empty strings.
-                        dwABAUFM["USAGE"] = strWeft;
-                        dwABAUFM["FABRIC"] = strWarp;
+                        dwABAUFM["USAGE"] = strUsage;
+                        dwABAUFM["FABRIC"] = strFabric;
                     }
                     // dwABPOS receives the values from the last material row processed. With
                     // several materials, only that last one shows up in the report.
-                    dwABPOS["USAGE"] = strWeft;
-                    dwABPOS["FABRIC"] = strWarp;
+                    dwABPOS["USAGE"] = strUsage;
+                    dwABPOS["FABRIC"] = strFabric;
                    
                 }
 
