@@ -171,7 +171,7 @@ namespace WPFExcelReport
                     // one.
                     strUsage = "";
                     strFabric = "";
-                    foreach (DataRow dwABAUFM in dsResult.Tables["ABAUFM"].Rows)
+                    foreach (DataRow dwABAUFM in dsResult.Tables[strTable].Rows)
                     {
                         // ABPWAKZ marks the kind of supplying position. "R" is read as weft yarn,
                         // and its article, colour and variant become the FABRIC key.
